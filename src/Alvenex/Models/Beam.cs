@@ -1,6 +1,7 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
 using System;
+using System.Collections.Generic;
 using System.Linq;
 
 namespace Alvenex.Models
@@ -21,6 +22,8 @@ namespace Alvenex.Models
         public double SectionH { get; set; }
         // Propiedad para comentarios.
         public string Comments { get; set; }
+        // Barras de refuerzo que esta pieza aloja.
+        public IList<Rebar> Rebars { get; set; } = new List<Rebar>();
         public FamilyInstance RvtBeam { get; set; }
 
         /// <summary>

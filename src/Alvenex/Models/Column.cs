@@ -35,6 +35,8 @@ namespace Alvenex.Models
 
         // Propiedad para comentarios.
         public string Comments { get; set; }
+        // Barras de refuerzo que esta pieza aloja.
+        public IList<Rebar> Rebars { get; set; } = new List<Rebar>();
         public FamilyInstance RvtColumn { get; set; }
 
         public FamilyInstance Create(Document doc)

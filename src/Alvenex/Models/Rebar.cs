@@ -1,6 +1,7 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
 using System;
+using System.Collections.Generic;
 
 namespace Alvenex.Models
 {
@@ -76,6 +77,11 @@ namespace Alvenex.Models
             XYZ normalVector = (this.EndPoint - this.StartPoint).Normalize();
             Plane planeRebar = Plane.CreateByNormalAndOrigin(normalVector, this.StartPoint);
 
+            // Normal del plano de la barra: perpendicular a la barra y a la dirección hacia el eje del anfitrión,
+            // para que los ganchos giren hacia el anfitrión.
+            XYZ norm = normalVector.CrossProduct(hostCurve.GetEndPoint(0) - this.StartPoint);
+            RvtRebar = Autodesk.Revit.DB.Structure.Rebar.CreateFromCurves(doc, RebarStyle.Standard, rebarBarType, rebarHookStart, rebarHookEnd,
+                hostElement, norm, new List<Curve> { rebarCurve }, RebarHookOrientation.Left, RebarHookOrientation.Left, true, true);
 
             return RvtRebar;
         }
