@@ -25,10 +25,11 @@ namespace RevitHost
             foreach (Element element in new FilteredElementCollector(doc))
             {
                 Curve curve = (element.Location as LocationCurve)?.Curve ?? (element as Grid)?.Curve;
+                string place = element.Location is LocationPoint at ? " " + at.Point : curve == null ? "" : " " + curve.GetEndPoint(0) + "-" + curve.GetEndPoint(1);
                 string host = element is Autodesk.Revit.DB.Structure.Rebar rebar ? " host=" + rebar.GetHostId() : "";
                 Console.WriteLine("{0} {1} '{2}' type='{3}' level='{4}'{5}{6}{7}", element.Id, element.GetType().Name, element.Name,
                     doc.GetElement(element.GetTypeId())?.Name, doc.GetElement(element.LevelId)?.Name,
-                    curve == null ? "" : " " + curve.GetEndPoint(0) + "-" + curve.GetEndPoint(1), host,
+                    place, host,
                     string.Concat(element.Parameters.Select(p => " " + p.Definition.Name + "=" + p.AsValueString())));
             }
             return result == Result.Failed ? 1 : 0;

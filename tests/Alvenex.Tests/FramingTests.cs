@@ -36,7 +36,7 @@ namespace Alvenex.Tests
             Assert.Equal("Column rectangular - Free dimensions", column.Symbol.FamilyName);
             Assert.Equal(piso1.Id, column.LevelId);
             Assert.Equal(piso2.Id, column.get_Parameter(BuiltInParameter.FAMILY_TOP_LEVEL_PARAM).AsElementId());
-            Assert.True(CurveOf(column).GetEndPoint(1).IsAlmostEqualTo(new XYZ(0, 0, 9.84)));
+            Assert.True(((LocationPoint)column.Location).Point.IsAlmostEqualTo(new XYZ(0, 0, 0)));
             Assert.Equal(1.3, column.LookupParameter("b").AsDouble());
             Assert.Equal(1.6, column.LookupParameter("h").AsDouble());
             Assert.Equal(25, column.LookupParameter("fc").AsDouble());
@@ -93,8 +93,12 @@ namespace Alvenex.Tests
         }
 
         [Fact]
-        public void Rebar_CreatesBarInItsBeamWithItsTypeAndHooks()
+        public void Rebar_CreatesBarInItsBeamOrColumnWithItsTypeAndHooks()
         {
+            FamilyInstance column = NewColumn("Rectangular").Create(doc);
+            Models.Rebar columnBar = new Models.Rebar { Diameter = 16 / 304.8, StartPoint = new XYZ(0.5, 0.5, 0.15), EndPoint = new XYZ(0.5, 0.5, 9.7) };
+            Assert.Equal(column.Id, columnBar.Create(doc, column).GetHostId());
+
             FamilyInstance beam = NewBeam().Create(doc);
 
             Autodesk.Revit.DB.Structure.Rebar bar = NewBar(12 / 304.8).Create(doc, beam);

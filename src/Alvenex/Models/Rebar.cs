@@ -66,7 +66,9 @@ namespace Alvenex.Models
             RebarHookType rebarHookStart = GetHookType(doc, StartHook);
             RebarHookType rebarHookEnd = GetHookType(doc, EndHook);
 
-            Curve hostCurve = ((LocationCurve)hostElement.Location).Curve;
+            // Una columna vertical se ubica en un punto: su eje es la vertical por ese punto
+            Curve hostCurve = hostElement.Location is LocationPoint hostPoint ? Line.CreateBound(hostPoint.Point, hostPoint.Point + XYZ.BasisZ)
+                : ((LocationCurve)hostElement.Location).Curve;
 
             UV hostPointProj = new UV(((hostCurve.GetEndPoint(0).X)),
                 ((hostCurve.GetEndPoint(0).Y)));

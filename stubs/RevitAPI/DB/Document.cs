@@ -150,12 +150,15 @@ namespace Autodesk.Revit.Creation
 
         internal Document(DB.Document document) { this.document = document; }
 
-        // Instancia de la familia en la curva: sus parámetros, y el nivel superior si es columna
+        // Instancia de la familia en la curva (una columna vertical, en su punto de base): sus parámetros, y el nivel superior si es columna
         public FamilyInstance NewFamilyInstance(Curve curve, FamilySymbol symbol, Level level, StructuralType structuralType)
         {
             if (!symbol.IsActive)
                 throw new ArgumentException("The symbol is not active.", nameof(symbol));
             FamilyInstance instance = new FamilyInstance { Name = symbol.Name, Symbol = symbol, typeId = symbol.Id, category = symbol.category, LevelId = level.Id, Location = new LocationCurve { Curve = curve } };
+            XYZ direction = curve.GetEndPoint(1) - curve.GetEndPoint(0);
+            if (structuralType == StructuralType.Column && Math.Abs(direction.X) < 1e-9 && Math.Abs(direction.Y) < 1e-9)
+                instance.Location = new LocationPoint { Point = curve.GetEndPoint(0) };
             foreach (string name in symbol.parameterNames)
             {
                 instance.Parameters.Add(new Parameter(name, StorageType.Double));

@@ -67,6 +67,11 @@ namespace Autodesk.Revit.DB
         public Curve Curve { get; set; }
     }
 
+    public class LocationPoint : Location
+    {
+        public XYZ Point { get; set; }
+    }
+
     public class Element
     {
         internal BuiltInCategory category;

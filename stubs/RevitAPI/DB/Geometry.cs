@@ -108,11 +108,11 @@ namespace Autodesk.Revit.DB
 
     public static class ElementTransformUtils
     {
-        // Gira los extremos de la LocationCurve del elemento alrededor del eje (fórmula de Rodrigues)
+        // Gira el punto o los extremos de la curva de ubicación del elemento alrededor del eje (fórmula de Rodrigues)
         public static void RotateElement(Document document, ElementId elementId, Line axis, double angle)
         {
             document.CheckTransaction();
-            LocationCurve location = (LocationCurve)document.GetElement(elementId).Location;
+            Location location = document.GetElement(elementId).Location;
             XYZ origin = axis.GetEndPoint(0);
             XYZ k = (axis.GetEndPoint(1) - origin).Normalize();
             Func<XYZ, XYZ> rotate = p =>
@@ -120,7 +120,10 @@ namespace Autodesk.Revit.DB
                 XYZ v = p - origin;
                 return origin + v * Math.Cos(angle) + k.CrossProduct(v) * Math.Sin(angle) + k * (k.DotProduct(v) * (1 - Math.Cos(angle)));
             };
-            location.Curve = Line.CreateBound(rotate(location.Curve.GetEndPoint(0)), rotate(location.Curve.GetEndPoint(1)));
+            if (location is LocationPoint point)
+                point.Point = rotate(point.Point);
+            else if (location is LocationCurve line)
+                line.Curve = Line.CreateBound(rotate(line.Curve.GetEndPoint(0)), rotate(line.Curve.GetEndPoint(1)));
         }
     }
 }
