@@ -70,10 +70,10 @@ namespace Alvenex.Models
             Curve hostCurve = hostElement.Location is LocationPoint hostPoint ? Line.CreateBound(hostPoint.Point, hostPoint.Point + XYZ.BasisZ)
                 : ((LocationCurve)hostElement.Location).Curve;
 
-            UV hostPointProj = new UV(((hostCurve.GetEndPoint(0).X)),
-                ((hostCurve.GetEndPoint(0).Y)));
-            UV rebarPointProj = new UV(((this.StartPoint.X)),
-                ((this.StartPoint.Y)));
+            UV hostPointProj = new UV(hostCurve.GetEndPoint(0).X,
+                hostCurve.GetEndPoint(0).Y);
+            UV rebarPointProj = new UV(this.StartPoint.X,
+                this.StartPoint.Y);
             UV vectorPoints = hostPointProj - rebarPointProj;
             double compass = vectorPoints.AngleTo(new UV(0, 1));
             XYZ normalVector = (this.EndPoint - this.StartPoint).Normalize();
@@ -100,7 +100,7 @@ namespace Alvenex.Models
             collector.OfClass(typeof(RebarBarType));
             foreach (Element elem in collector)
             {
-            RebarBarType rebarBarType = (RebarBarType)elem;
+                RebarBarType rebarBarType = (RebarBarType)elem;
                 double diameter = rebarBarType.BarModelDiameter;
                 if (Math.Abs(diameter - this.Diameter) < 0.0001)
                 {
@@ -148,9 +148,7 @@ namespace Alvenex.Models
 
                 if (Math.Abs(hook - hookAngle * (Math.PI / 180)) < 0.0001)
                 {
-                    {
-                        return rebarHookType;
-                    }
+                    return rebarHookType;
                 }
             }
             return null;
