@@ -23,8 +23,8 @@ namespace Alvenex.Models
         /// <returns></returns>
         public Floor Create(Document doc)
         {
-            Level levelName = GetLevelByName(doc, BaseFloor);
-            if (levelName == null)
+            Level baseLevel = GetLevelByName(doc, BaseFloor);
+            if (baseLevel == null)
             {
                 throw new Exception("No se encontraron los niveles especificados en el documento.");
             }
@@ -33,7 +33,7 @@ namespace Alvenex.Models
             FloorType floorType = GetOrCreateFloorType(doc, Thickness);
 
             // Crear la losa
-            Floor floor = Floor.Create(doc, Outline, floorType.Id, levelName.Id);
+            Floor floor = Floor.Create(doc, Outline, floorType.Id, baseLevel.Id);
 
 
             return floor;
